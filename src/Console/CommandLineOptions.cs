@@ -555,6 +555,7 @@ namespace Melradex.Software.Shared.Cad.Common.Console
 			foreach (var i in unknownParameters)
 			{
 				this.ErrorMessage(LocalizationProvider.Current.GetLocalizedMelradexMessage(60253, "Unexpected command line parameter {0}."), clArgs[i]);
+				this.ErrorCount++;
 			}
 		}
 	}

@@ -13,6 +13,11 @@ namespace Melradex.Software.Shared.Cad.Common.Localization
 
 		public virtual string GetLocalizedMelradexMessage(int messageId, string defaultMessage, params object[] args)
 		{
+			if (args.Length == 0)
+			{
+				return defaultMessage;
+			}
+
 			return string.Format(defaultMessage, args);
 		}
 
