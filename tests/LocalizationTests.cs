@@ -28,6 +28,18 @@ namespace Melradex.Software.Shared.Cad.Common.Tests
 		}
 
 		[Fact]
+		public void MessagesProviderKeepsCallersCatalog()
+		{
+			var catalog = new Dictionary<int, string> { { 1, "Hallo" } };
+			var provider = new MessagesProvider(catalog);
+			provider.SetMessageCatalog(catalog);
+			Assert.True(provider.TryGetMessage(1, out var message));
+			Assert.Equal("Hallo", message);
+			provider.SetMessageCatalog(new Dictionary<int, string>());
+			Assert.Single(catalog);
+		}
+
+		[Fact]
 		public void DefaultProviderFormatsOnlyWithArgs()
 		{
 			var current = LocalizationProvider.Current;

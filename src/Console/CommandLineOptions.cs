@@ -493,7 +493,7 @@ namespace Melradex.Software.Shared.Cad.Common.Console
 				return this.optionsDictionary[optionAttribute.Key];
 			}
 
-			if (this.optionsDictionary.ContainsKey(optionAttribute.Name))
+			if (optionAttribute.Name != null && this.optionsDictionary.ContainsKey(optionAttribute.Name))
 			{
 				return this.optionsDictionary[optionAttribute.Name];
 			}

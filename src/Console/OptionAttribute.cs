@@ -15,7 +15,7 @@ namespace Melradex.Software.Shared.Cad.Common.Console
 		public OptionAttribute(string key, string name, string description)
 		{
 			this.Key = key;
-			this.Name = LocalizationProvider.Current.GetLocalizedMelradexNumberedString(name);
+			this.Name = name == null ? null : LocalizationProvider.Current.GetLocalizedMelradexNumberedString(name);
 			this.Description = LocalizationProvider.Current.GetLocalizedMelradexNumberedString(description);
 			this.IsOptional = false;
 		}

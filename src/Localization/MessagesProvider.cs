@@ -17,13 +17,13 @@ namespace Melradex.Software.Shared.Cad.Common.Localization
 
 		public MessagesProvider(IDictionary<int, string> messageCatalog)
 		{ 
-			this.messageCatalog = messageCatalog;
+			this.messageCatalog = new Dictionary<int, string>(messageCatalog);
 		}
 
 		public void SetMessageCatalog(IDictionary<int, string> messageCatalog)
 		{
 			this.messageCatalog.Clear();
-			this.messageCatalog = messageCatalog;
+			this.messageCatalog = new Dictionary<int, string>(messageCatalog);
 		}
 
 		#region ILocalizationMessagesProvider Members
