@@ -46,7 +46,7 @@ namespace Melradex.Software.Shared.Cad.Common.Comparer
                 // Walk through all following characters that are digits or
                 // characters in BOTH strings starting at the appropriate marker.
                 // Collect char arrays.
-                bool firstLoopStep = true;
+                bool continueChunk = true;
                 do
                 {
                     space1[loc1++] = ch1;
@@ -63,36 +63,36 @@ namespace Melradex.Software.Shared.Cad.Common.Comparer
                             break;
                         }
 
-                        firstLoopStep = false;
+                        continueChunk = false;
                     }
 
                     if (char.IsDigit(space1[0]))
                     {
                         // digits are always preceded by ints/decimal numbers
                         ch1String = new string(space1);
-                        double dummyResult = double.NaN;
-                        if (double.TryParse(ch1String, NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands, CultureInfo.CurrentCulture.NumberFormat, out dummyResult))
+                        double parsedValue = double.NaN;
+                        if (double.TryParse(ch1String, NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands, CultureInfo.CurrentCulture.NumberFormat, out parsedValue))
                         {
-                            ch1Val = dummyResult;
+                            ch1Val = parsedValue;
                         }
-                        else if (double.TryParse(ch1String, NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands, new CultureInfo("en-US").NumberFormat, out dummyResult))
+                        else if (double.TryParse(ch1String, NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands, new CultureInfo("en-US").NumberFormat, out parsedValue))
                         {
-                            ch1Val = dummyResult;
+                            ch1Val = parsedValue;
                         }
                         else
                         {
                             marker1--;
-                            firstLoopStep = false;
+                            continueChunk = false;
                         }
                     }
                     else
                     {
-                        firstLoopStep = char.IsDigit(ch1) == char.IsDigit(space1[0]);
+                        continueChunk = char.IsDigit(ch1) == char.IsDigit(space1[0]);
                     }
                 }
-                while (firstLoopStep);
+                while (continueChunk);
 
-                firstLoopStep = true;
+                continueChunk = true;
                 do
                 {
                     space2[loc2++] = ch2;
@@ -109,34 +109,34 @@ namespace Melradex.Software.Shared.Cad.Common.Comparer
                             break;
                         }
 
-                        firstLoopStep = false;
+                        continueChunk = false;
                     }
 
                     if (char.IsDigit(space2[0]))
                     {
                         // digits are always preceded by ints/decimal numbers
                         ch2String = new string(space2);
-                        double dummyResult = double.NaN;
-                        if (double.TryParse(ch2String, NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands, CultureInfo.CurrentCulture.NumberFormat, out dummyResult))
+                        double parsedValue = double.NaN;
+                        if (double.TryParse(ch2String, NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands, CultureInfo.CurrentCulture.NumberFormat, out parsedValue))
                         {
-                            ch2Val = dummyResult;
+                            ch2Val = parsedValue;
                         }
-                        else if (double.TryParse(ch2String, NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands, new CultureInfo("en-US").NumberFormat, out dummyResult))
+                        else if (double.TryParse(ch2String, NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands, new CultureInfo("en-US").NumberFormat, out parsedValue))
                         {
-                            ch2Val = dummyResult;
+                            ch2Val = parsedValue;
                         }
                         else
                         {
                             marker2--;
-                            firstLoopStep = false;
+                            continueChunk = false;
                         }
                     }
                     else
                     {
-                        firstLoopStep = char.IsDigit(ch2) == char.IsDigit(space2[0]);
+                        continueChunk = char.IsDigit(ch2) == char.IsDigit(space2[0]);
                     }
                 }
-                while (firstLoopStep);
+                while (continueChunk);
 
                 int result;
                 if (char.IsDigit(space1[0]) && char.IsDigit(space2[0]))
