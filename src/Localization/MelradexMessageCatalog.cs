@@ -66,12 +66,9 @@ namespace Melradex.Software.Shared.Cad.Common.Localization
 				throw new Exception("Message Catalog contains no Language named \"" + language + "\"");
 			}
 
-			languageNode.SelectSingleNode("Lng_ID");
 			var currLanguageId = languageNode.SelectSingleNode("Lng_ID").InnerText;
 
 			var langMsgNodes = rootNode.SelectNodes("Text[Lng_ID='" + currLanguageId + "']");
-
-			catalog.Clear();
 
 			foreach (XmlNode textNode in langMsgNodes)
 			{
