@@ -282,8 +282,6 @@ namespace Melradex.Software.Shared.Cad.Common.Console
 			int terminalWidth = 80;
 			int keyColWidth = 1;
 
-			object options = this;
-
 			sb.AppendLine(string.Empty);
 			sb.AppendLine(this.AssemblyProduct());
 			sb.AppendLine(this.AssemblyCopyright() + " by " + this.AssemblyCompany());
@@ -291,9 +289,8 @@ namespace Melradex.Software.Shared.Cad.Common.Console
 			sb.AppendLine(this.AssemblyDescription());
 			sb.AppendLine(string.Empty);
 
-			Assembly theAssembly = Assembly.GetEntryAssembly();
-			sb.Append(theAssembly.GetName().Name);
-			foreach (PropertyInfo propertyInfo in options.GetType().GetProperties())
+			sb.Append(Assembly.GetEntryAssembly().GetName().Name);
+			foreach (PropertyInfo propertyInfo in this.GetType().GetProperties())
 			{
 				Attribute[] attributes = Attribute.GetCustomAttributes(propertyInfo);
 
@@ -311,7 +308,7 @@ namespace Melradex.Software.Shared.Cad.Common.Console
 			keyColWidth += 3; // " -*** "
 			terminalWidth -= keyColWidth + 2;
 
-			foreach (PropertyInfo propertyInfo in options.GetType().GetProperties())
+			foreach (PropertyInfo propertyInfo in this.GetType().GetProperties())
 			{
 				Attribute[] attributes = Attribute.GetCustomAttributes(propertyInfo);
 
@@ -351,7 +348,7 @@ namespace Melradex.Software.Shared.Cad.Common.Console
 
 			sb.Append("\r\n\r\n");
 
-			foreach (PropertyInfo propertyInfo in options.GetType().GetProperties())
+			foreach (PropertyInfo propertyInfo in this.GetType().GetProperties())
 			{
 				Attribute[] attributes = Attribute.GetCustomAttributes(propertyInfo);
 
